@@ -1,0 +1,14 @@
+using SharedPacketLib.DataPackets;
+
+namespace SocketTest.Packets
+{
+    public class GetUserCountUpdate : AbstractNoDataPacket
+    {
+        /// <summary>
+        /// Carries only its opcode, no payload.
+        /// </summary>
+        public GetUserCountUpdate()
+            : base(ClientOpCode.GetUserCountUpdate)
+        { }
+    }
+}
