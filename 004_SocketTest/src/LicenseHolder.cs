@@ -45,6 +45,7 @@ namespace SocketTest
                 {
                     sendData(new ServerAproved(myLicense.amountOfSlots));
                     addedToMainListDetails = true;
+                    getDataThread.Start();
                 }
                 else {
                     // A duplicate license ID is refused and the connection closed, and this holder
@@ -90,7 +91,7 @@ namespace SocketTest
             {
                 myLicense = AwsomeLicense.licenseRequester.GetLicense(username, license);
                 gettingData = true;
-                this.getDataThread = new Thread(LoopDaLoop);
+                this.getDataThread = new Thread(LoopDaLoop) { IsBackground = true };
                 TriggerUpdate();
             }
             catch (InvalidLicenseException){
