@@ -42,7 +42,7 @@ namespace emuMonitor
             string outPut = "";
             if (!AppController.isRunning())
             {
-                if (now >= open && now < open.AddSeconds(5)) 
+                if (now >= open && now < open.AddSeconds(10)) 
                 {
                     Config.autoRestart = true;
                     outPut = "We are open";
@@ -52,7 +52,7 @@ namespace emuMonitor
             }
             else
             {
-                if (now >= close && AppController.isRunning() && now < close.AddSeconds(5))
+                if (now >= close && AppController.isRunning() && now < close.AddSeconds(10))
                 {
 
                     Closing = true;
