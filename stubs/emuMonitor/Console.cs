@@ -1,6 +1,6 @@
 // Stand-in for the Windows console that emuMonitor draws on: mono's terminal driver throws on
 // setting BufferHeight and on MoveBufferArea, and a terminal cannot hand back what it shows, so
-// those two do nothing. Everything else goes to System.Console.
+// those two do nothing. Enter reads as on Windows. Everything else goes to System.Console.
 using System;
 
 namespace emuMonitor
@@ -29,9 +29,13 @@ namespace emuMonitor
             System.Console.SetWindowPosition(left, top);
         }
 
+        /// <summary>
+        /// Enter reads as '\r', as in a Windows console; mono's terminal driver gives '\n'.
+        /// </summary>
         public static ConsoleKeyInfo ReadKey(bool intercept)
         {
-            return System.Console.ReadKey(intercept);
+            ConsoleKeyInfo key = System.Console.ReadKey(intercept);
+            return key.Key == ConsoleKey.Enter ? new ConsoleKeyInfo('\r', ConsoleKey.Enter, false, false, false) : key;
         }
 
         public static void Write(string text)
