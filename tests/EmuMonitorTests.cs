@@ -197,14 +197,14 @@ namespace Tests
         public void IsOpenInsideTheDayWindowAndAfterAnOvernightOpening()
         {
             DateTime now = DateTime.Now;
-            Config.OpeningTime = now.AddHours(-1).ToString("HH:mm:ss");
-            Config.ClosingTime = now.AddHours(1).ToString("HH:mm:ss");
+            Config.OpeningTime = now.AddMinutes(-1).ToString("HH:mm:ss");
+            Config.ClosingTime = now.AddMinutes(1).ToString("HH:mm:ss");
             Assert.True(TimedStartStop.isOPen());
-            Config.OpeningTime = now.AddHours(1).ToString("HH:mm:ss");
-            Config.ClosingTime = now.AddHours(2).ToString("HH:mm:ss");
+            Config.OpeningTime = now.AddMinutes(1).ToString("HH:mm:ss");
+            Config.ClosingTime = now.AddMinutes(2).ToString("HH:mm:ss");
             Assert.False(TimedStartStop.isOPen());
-            Config.OpeningTime = now.AddHours(-1).ToString("HH:mm:ss");
-            Config.ClosingTime = now.AddHours(-2).ToString("HH:mm:ss");
+            Config.OpeningTime = now.AddMinutes(-1).ToString("HH:mm:ss");
+            Config.ClosingTime = now.AddMinutes(-2).ToString("HH:mm:ss");
             Assert.True(TimedStartStop.isOPen());
         }
     }
