@@ -2,6 +2,7 @@
 // a TCP listener that keeps its connection limits and hands each new connection to its subscribers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -26,7 +27,6 @@ namespace ConnectionManager
         private IDataParser parser;
         private bool disableNagle;
         private readonly Dictionary<string, int> perIp = new Dictionary<string, int>();
-        private int total;
 
         public void init(int port, int maxConnections, int connectionsPerIp, IDataParser parser, bool disableNagle)
         {
@@ -53,13 +53,12 @@ namespace ConnectionManager
                 lock (perIp)
                 {
                     perIp.TryGetValue(ip, out int count);
-                    if (total >= maxConnections || count >= connectionsPerIp)
+                    if (perIp.Values.Sum() >= maxConnections || count >= connectionsPerIp)
                     {
                         socket.Close();
                         continue;
                     }
                     perIp[ip] = count + 1;
-                    total++;
                 }
                 ConnectionInformation connection = new ConnectionInformation(socket, ++nextId, ip, (IDataParser)parser.Clone());
                 connection.connectionClosed += connectionClosed;
@@ -71,7 +70,6 @@ namespace ConnectionManager
         {
             lock (perIp)
             {
-                total--;
                 if (--perIp[connection.getIp()] == 0)
                     perIp.Remove(connection.getIp());
             }

@@ -79,11 +79,16 @@ namespace Tests
             return Servers().Single().Id;
         }
 
+        private static void WaitForRCon()
+        {
+            WaitFor(() => { new RConClient().checkPort(); return RConClient.rconConnection; });
+        }
+
         private static int LaunchServer()
         {
             new AppController().Launch();
             WaitFor(() => Servers().Length == 1);
-            WaitFor(() => { new RConClient().checkPort(); return RConClient.rconConnection; });
+            WaitForRCon();
             return Servers().Single().Id;
         }
 
@@ -138,7 +143,7 @@ namespace Tests
             int third = Relaunched(second);
             Assert.True(Config.autoRestart);
 
-            WaitFor(() => { new RConClient().checkPort(); return RConClient.rconConnection; });
+            WaitForRCon();
             new RConClient().RconShutdown();
             Relaunched(third);
             Assert.Contains("shutdown: ", Log());

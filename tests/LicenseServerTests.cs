@@ -33,7 +33,8 @@ namespace Tests
 
         /// <summary>
         /// Starts SocketTest.exe under mono in a folder of its own, with the shipped settings but
-        /// a free port and the ping interval given; without settings when pingInterval is 0.
+        /// a free port and the ping interval given, and waits until it listens; without settings,
+        /// and without waiting, when pingInterval is 0.
         /// </summary>
         private static Process StartServer(int port, int pingInterval)
         {
@@ -55,6 +56,8 @@ namespace Tests
             });
             server.OutputDataReceived += (s, e) => { };
             server.BeginOutputReadLine();
+            if (pingInterval > 0)
+                WaitUntilListening(port);
             return server;
         }
 
@@ -98,7 +101,6 @@ namespace Tests
         {
             int port = ConnectionTests.FreePort();
             Process server = StartServer(port, 30);
-            WaitUntilListening(port);
             server.StandardInput.WriteLine("exit");
             Assert.True(server.WaitForExit(10000));
         }
@@ -118,7 +120,6 @@ namespace Tests
             Process server = StartServer(port, 30);
             try
             {
-                WaitUntilListening(port);
                 BlockingCollection<string> news = new BlockingCollection<string>();
                 ClientConnectionManager client = Connect(port, news);
                 Assert.Equal("GetLicense", ConnectionTests.Take(news));
@@ -139,7 +140,6 @@ namespace Tests
             Process server = StartServer(port, 1);
             try
             {
-                WaitUntilListening(port);
                 BlockingCollection<string> answering = new BlockingCollection<string>();
                 ClientConnectionManager client = Connect(port, answering);
                 Assert.Equal("GetLicense", ConnectionTests.Take(answering));
