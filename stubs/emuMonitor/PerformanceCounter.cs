@@ -36,7 +36,11 @@ namespace emuMonitor
                 string line = File.ReadLines("/proc/" + process.Id + "/status").First(l => l.StartsWith("RssAnon:"));
                 return long.Parse(line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)[1]) * 1024;
             }
-            TimeSpan cpuTime = process.TotalProcessorTime;
+            // utime and stime, fields 14 and 15 of /proc/<pid>/stat, in ticks of 1/100 s: mono's
+            // TotalProcessorTime reads 0 for a process that mono started itself.
+            string text = File.ReadAllText("/proc/" + process.Id + "/stat");
+            string[] stat = text.Substring(text.LastIndexOf(')') + 1).Split(' ');
+            TimeSpan cpuTime = TimeSpan.FromMilliseconds((long.Parse(stat[12]) + long.Parse(stat[13])) * 10);
             DateTime now = DateTime.UtcNow;
             float value = sampled ? (float)((cpuTime - lastCpuTime).TotalMilliseconds / (now - lastSampleTime).TotalMilliseconds * 100) : 0;
             lastCpuTime = cpuTime;
