@@ -120,9 +120,10 @@ namespace Tests
             int first = LaunchServer();
             RConClient.rconConnection = false;
             new Thread(new CPUusage().MonitorProcess) { IsBackground = true }.Start();
-            Relaunched(first);
+            // Raised before the next sample, a second later, so that one restart alone follows.
+            WaitFor(() => { try { return Log().Contains("Overload timer reached!"); } catch (IOException) { return false; } });
             Config.MEMmax = int.MaxValue;
-            Assert.Contains("Overload timer reached!", Log());
+            Relaunched(first);
         }
 
         [Fact]
