@@ -56,7 +56,7 @@ namespace Tests
             return Process.GetProcessesByName("emuServer");
         }
 
-        private static void WaitFor(Func<bool> condition, int seconds = 10)
+        internal static void WaitFor(Func<bool> condition, int seconds = 10)
         {
             for (int i = 0; !condition(); i++)
             {

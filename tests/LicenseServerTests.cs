@@ -57,24 +57,8 @@ namespace Tests
             server.OutputDataReceived += (s, e) => { };
             server.BeginOutputReadLine();
             if (pingInterval > 0)
-                WaitUntilListening(port);
+                EmuMonitorTests.WaitFor(() => { try { new TcpClient("127.0.0.1", port).Close(); return true; } catch (SocketException) { return false; } }, 20);
             return server;
-        }
-
-        private static void WaitUntilListening(int port)
-        {
-            for (int i = 0; ; i++)
-            {
-                try
-                {
-                    new TcpClient("127.0.0.1", port).Close();
-                    return;
-                }
-                catch (SocketException) when (i < 100)
-                {
-                    System.Threading.Thread.Sleep(200);
-                }
-            }
         }
 
         private static ClientConnectionManager Connect(int port, BlockingCollection<string> news)
