@@ -17,13 +17,15 @@ namespace Tests
     /// </summary>
     public class EmuMonitorTests : IDisposable
     {
-        private static readonly string folder = LicenseServerTests.NewFolder();
+        private static readonly string folder = LicenseServerTests.NewFolder() + "/", output = LicenseServerTests.Output("003_emuMonitor") + "/";
         private static readonly int rconPort = ConnectionTests.FreePort(), remotePort = ConnectionTests.FreePort();
 
         public EmuMonitorTests()
         {
-            Environment.CurrentDirectory = folder;
-            Program.StartUpPath = LicenseServerTests.Output("003_emuMonitor") + "/";
+            // Everything in one folder and the working directory elsewhere, as a start from the Run key has it.
+            Environment.CurrentDirectory = Path.GetTempPath();
+            Program.StartUpPath = Config.StartUpPath = folder;
+            File.Copy(output + "emuServer", folder + "emuServer", true);
             Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run").Dispose();
             RConClient.rconConnection = false;
             Configure();
@@ -44,9 +46,9 @@ namespace Tests
         private static void Configure(params string[] changes)
         {
             changes = changes.Concat(new[] { "EmuRconPort=" + rconPort, "RemotePort=" + remotePort, "RconHotelAlertTimer=0" }).ToArray();
-            string[] shipped = File.ReadAllLines(Program.StartUpPath + "emuMonitor_config.txt");
+            string[] shipped = File.ReadAllLines(output + "emuMonitor_config.txt");
             Func<string, string, bool> sameKey = (line, change) => line.StartsWith(change.Split('=')[0] + "=");
-            File.WriteAllLines("emuMonitor_config.txt", shipped.Select(line => changes.FirstOrDefault(c => sameKey(line, c)) ?? line)
+            File.WriteAllLines(folder + "emuMonitor_config.txt", shipped.Select(line => changes.FirstOrDefault(c => sameKey(line, c)) ?? line)
                 .Concat(changes.Where(c => !shipped.Any(line => sameKey(line, c)))));
             new Config().getConfig();
         }
@@ -67,7 +69,7 @@ namespace Tests
 
         private static string Log()
         {
-            return File.ReadAllText("emuMonitor_Logs/emuMonitor_" + DateTime.Now.ToString("M_d_yyyy") + ".txt");
+            return File.ReadAllText(folder + "emuMonitor_Logs/emuMonitor_" + DateTime.Now.ToString("M_d_yyyy") + ".txt");
         }
 
         /// <summary>

@@ -45,9 +45,9 @@ namespace emuMonitor
             var rkApp = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
 
             var data = string.Empty;
-            // Relative path, so the file is looked for in the current working directory rather
-            // than StartUpPath.
-            using (var InputStream = File.Open("emuMonitor_config.txt", FileMode.Open))
+            // Read from StartUpPath, so a start from the Run key finds it whatever the working
+            // directory.
+            using (var InputStream = File.Open(StartUpPath + "emuMonitor_config.txt", FileMode.Open))
             {
                 using (var reader = new StreamReader(InputStream))
                 {

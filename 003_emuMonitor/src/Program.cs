@@ -62,9 +62,8 @@ namespace emuMonitor
             BuildScreen();
             
 
-            // Relative to the working directory, while Launch uses StartUpPath; the two can differ
-            // when started from Run.
-            if (File.Exists(Config.emuName))
+            // Looked for where Launch starts it, whatever the working directory.
+            if (File.Exists(StartUpPath + Config.emuName))
             {
                 var RCS = new RConServer();
                 var RconListener = new Thread(RCS.StartListening);

@@ -16,8 +16,8 @@ namespace emuMonitor
         {
             // The file name changes at midnight, which starts a new daily log.
             var txtName = "emuMonitor_" + DateTime.Now.ToString("M_d_yyyy") + ".txt";
-            // Relative to the working directory, like the config file.
-            var emuMonitorLogDir = "emuMonitor_Logs";
+            // Beside the config file in StartUpPath.
+            var emuMonitorLogDir = Config.StartUpPath + "emuMonitor_Logs";
 
             StreamWriter log;
             if (!Directory.Exists(emuMonitorLogDir))

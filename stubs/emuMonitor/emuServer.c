@@ -1,5 +1,5 @@
 /* Stand-in for the game server that emuMonitor keeps running. It reads EmuIP and EmuRconPort
-   from emuMonitor_config.txt in its working directory, listens there, answers each RCon command
+   from emuMonitor_config.txt in its own folder, listens there, answers each RCon command
    ("name", char 1, "argument") with "name: argument", and exits after answering "shutdown". */
 #include <arpa/inet.h>
 #include <stdio.h>
@@ -9,9 +9,11 @@
 
 int main(void)
 {
-    char line[256], ip[64] = "127.0.0.1";
+    char line[256], ip[64] = "127.0.0.1", path[4096] = "";
     int port = 0, on = 1;
-    FILE *config = fopen("emuMonitor_config.txt", "r");
+    readlink("/proc/self/exe", path, sizeof path - 32);
+    strcpy(strrchr(path, '/') + 1, "emuMonitor_config.txt");
+    FILE *config = fopen(path, "r");
     while (config && fgets(line, sizeof line, config)) {
         sscanf(line, " EmuIP = %63[^ \r\n]", ip);
         sscanf(line, " EmuRconPort = %d", &port);
