@@ -202,7 +202,7 @@ namespace Tests
         }
 
         [Fact]
-        public void IsOpenInsideTheDayWindowAndAfterAnOvernightOpening()
+        public void IsOpenInsideTheDayWindowAndOnBothSidesOfAnOvernightOne()
         {
             DateTime now = DateTime.Now;
             Config.OpeningTime = now.AddMinutes(-1).ToString("HH:mm:ss");
@@ -213,6 +213,10 @@ namespace Tests
             Assert.False(TimedStartStop.isOPen());
             Config.OpeningTime = now.AddMinutes(-1).ToString("HH:mm:ss");
             Config.ClosingTime = now.AddMinutes(-2).ToString("HH:mm:ss");
+            Assert.True(TimedStartStop.isOPen());
+            // Overnight, before the closing time.
+            Config.OpeningTime = now.AddMinutes(2).ToString("HH:mm:ss");
+            Config.ClosingTime = now.AddMinutes(1).ToString("HH:mm:ss");
             Assert.True(TimedStartStop.isOPen());
         }
     }

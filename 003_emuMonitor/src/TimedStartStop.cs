@@ -22,6 +22,7 @@ namespace emuMonitor
             {
                 if (now > open) return true;
             }
+            if (open > close && now < close) return true;
             return false;
         }
         public void timerCheck()
