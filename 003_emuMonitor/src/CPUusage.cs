@@ -67,7 +67,7 @@ namespace emuMonitor
                                         var CPUusage = (int) cpuUsage;
                                         // Bytes / 1024 / 1000, e.g. 524288000 bytes gives 512,
                                         // shown with a "K" suffix though near megabytes.
-                                        var MemUsage = (int) memUsage/1024/1000;
+                                        var MemUsage = (int) (memUsage/1024/1000);
                                         curCPU = (int) CPUusage;
                                         curMEM = (int) MemUsage;
 
