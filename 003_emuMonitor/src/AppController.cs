@@ -54,11 +54,14 @@ namespace emuMonitor
                 emu[0].Kill();
                 Program.RestartInProgress = false;
             }
-            catch
+            catch (IndexOutOfRangeException)
             {
                 ConsoleWriter.writeIt(Config.emuName + " is not running.", 7, ConsoleColor.White, true);
                 Config.autoRestart = true;
                 Launch();
+            }
+            catch
+            {
             }
         }
 
