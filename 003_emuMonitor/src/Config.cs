@@ -42,7 +42,7 @@ namespace emuMonitor
         public void getConfig()
         {
             // Opened writable because the Run value is set or removed below.
-            var rkApp = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+            using var rkApp = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
 
             var data = string.Empty;
             // Read from StartUpPath, so a start from the Run key finds it whatever the working

@@ -40,7 +40,7 @@ namespace emuMonitor
             var portIsOpen = false;
             try
             {
-                var socket = new System.Net.Sockets.Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                using var socket = new System.Net.Sockets.Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 socket.Connect(ipAddress, port);
                 if (socket.Connected)
                 {
@@ -120,7 +120,7 @@ namespace emuMonitor
                 try
                 {
                     var ie = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(Config.EmuIP), Config.EmuRconPort);
-                    var socket = new System.Net.Sockets.Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                    using var socket = new System.Net.Sockets.Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     try
                     {
                         socket.Connect(ie);
