@@ -81,11 +81,15 @@ namespace Tests
         }
 
         [Fact]
-        public void ServerListensAndEndsOnExit()
+        public void ServerListensAndEndsOnExitOrClosedInput()
         {
             int port = ConnectionTests.FreePort();
             Process server = StartServer(port, 30);
             server.StandardInput.WriteLine("exit");
+            Assert.True(server.WaitForExit(10000));
+
+            server = StartServer(port, 30);
+            server.StandardInput.Close();
             Assert.True(server.WaitForExit(10000));
         }
 

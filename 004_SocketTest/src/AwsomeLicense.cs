@@ -57,7 +57,7 @@ namespace SocketTest
             // server can connect.
             conManager.initializeConnectionRequests();
 
-            while (Console.ReadLine() != "exit") ; //nothing, this is the main loop
+            while ((Console.ReadLine() ?? "exit") != "exit") ; //nothing, this is the main loop
 
             Helpers.Out.stopLogger();
         }
