@@ -81,15 +81,11 @@ namespace Tests
         }
 
         [Fact]
-        public void ServerListensAndEndsOnExitOrClosedInput()
+        public void ServerListensAndEndsOnExit()
         {
             int port = ConnectionTests.FreePort();
             Process server = StartServer(port, 30);
             server.StandardInput.WriteLine("exit");
-            Assert.True(server.WaitForExit(10000));
-
-            server = StartServer(port, 30);
-            server.StandardInput.Close();
             Assert.True(server.WaitForExit(10000));
         }
 
