@@ -20,12 +20,16 @@ namespace Tests
         private static readonly string folder = LicenseServerTests.NewFolder() + "/", output = LicenseServerTests.Output("003_emuMonitor") + "/";
         private static readonly int rconPort = ConnectionTests.FreePort(), remotePort = ConnectionTests.FreePort();
 
+        static EmuMonitorTests()
+        {
+            File.Copy(output + "emuServer", folder + "emuServer");
+        }
+
         public EmuMonitorTests()
         {
             // Everything in one folder and the working directory elsewhere, as a start from the Run key has it.
             Environment.CurrentDirectory = Path.GetTempPath();
             Program.StartUpPath = Config.StartUpPath = folder;
-            File.Copy(output + "emuServer", folder + "emuServer", true);
             Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run").Dispose();
             RConClient.rconConnection = false;
             Configure();
